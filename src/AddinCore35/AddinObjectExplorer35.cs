@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Torritix.Toad.SSMSAddin.Properties;
 using Torritix.Toad.SSMSAddin.Menus;
 using Microsoft.SqlServer.Management.UI.VSIntegration.ObjectExplorer;
 using Microsoft.SqlServer.Management.SqlStudio.Explorer;

@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using Torritix.Common.IO;
 using FEControl = System.Windows.Controls.Control;
 using FrameworkElement = System.Windows.FrameworkElement;
 

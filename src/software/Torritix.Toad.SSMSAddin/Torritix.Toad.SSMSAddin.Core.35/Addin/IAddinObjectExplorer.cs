@@ -4,7 +4,6 @@ using Torritix.Common.Exceptions;
 using Torritix.Toad.SSMSAddin.Enums;
 using Microsoft.SqlServer.Management.UI.VSIntegration;
 using Microsoft.SqlServer.Management.UI.VSIntegration.ObjectExplorer;
-using Torritix.Common.MefExtension;
 
 namespace Torritix.Toad.SSMSAddin.Addin
 {

@@ -10,7 +10,6 @@ using System.Windows.Threading;
 using Torritix.Common.Attributes;
 using Torritix.Common.Communication;
 using Torritix.Common.Threading;
-using Torritix.Common.IO;
 using Microsoft.SqlServer.Management.UI.VSIntegration.ObjectExplorer;
 using ExtCommandChannelManager = Torritix.Toad.Communication.ToadExtCommandChannelManager;
 using Torritix.Toad.SSMSAddin.Enums;
