@@ -10,10 +10,6 @@ namespace Microsoft.SqlServer.Management.UI.VSIntegration.ObjectExplorer
     /// </summary>
     public class ObjectExplorerControl : TreeView
     {
-        #region Fields
-        private readonly Dictionary<string, IExplorerHierarchy> _dicHierarchies = new Dictionary<string, IExplorerHierarchy>();
-        #endregion
-
         #region Constructor
         /// <summary>
         /// Constructor: expanding a node loads it in its hierarchy.
@@ -29,10 +25,7 @@ namespace Microsoft.SqlServer.Management.UI.VSIntegration.ObjectExplorer
         #endregion
 
         #region Properties
-        private IDictionary<string, IExplorerHierarchy> Hierarchies
-        {
-            get { return _dicHierarchies; }
-        }
+        private IDictionary<string, IExplorerHierarchy> Hierarchies { get; } = new Dictionary<string, IExplorerHierarchy>();
         #endregion
 
         #region Methods
@@ -64,7 +57,7 @@ namespace Microsoft.SqlServer.Management.UI.VSIntegration.ObjectExplorer
 
             explorerHierarchyNodeServer.Nodes.Add(explorerHierarchyNodeDatabases);
             Nodes.Add(explorerHierarchyNodeServer);
-            _dicHierarchies[sServerName] = explorerHierarchy;
+            Hierarchies[sServerName] = explorerHierarchy;
 
             return explorerHierarchyNodeServer;
         }
