@@ -93,11 +93,6 @@ namespace Torritix.Toad.SSMSAddin
               Func<WeakReference, bool> funcIsSameMenu
                 = wrHierarchyObjectPar => object.Equals(wrHierarchyObjectPar.Target, hierarchyObjectDBMenu);
 
-              if (_conbagsHierarchyObjectDBMenus.Any(funcIsSameMenu))
-              {
-                return false;
-              }
-
               lock (_conbagsHierarchyObjectDBMenus.SyncRoot)
               {
                 if (_conbagsHierarchyObjectDBMenus.Any(funcIsSameMenu))
