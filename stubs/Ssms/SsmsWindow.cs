@@ -33,8 +33,6 @@ namespace Ssms
         public SsmsWindow(string sServerName, IEnumerable<string> ieDatabaseNames)
         {
             Text = "SQL Server Management Studio";
-            Width = 640;
-            Height = 480;
 
             Dte = new SsmsDte();
             ObjectExplorer = new ObjectExplorerControl { Dock = DockStyle.Fill };
@@ -46,6 +44,7 @@ namespace Ssms
             ServiceCache.ServiceProvider = serviceContainer;
 
             ToolStripMenuItem toolStripMenuItemTools = new ToolStripMenuItem("Tools");
+            // a placeholder, so that the menu opens and is filled from the Tools bar as it opens
             toolStripMenuItemTools.DropDownItems.Add(new ToolStripSeparator());
             toolStripMenuItemTools.DropDownOpening += (oSenderPar, eventArgsPar) => FillToolsMenu(toolStripMenuItemTools);
             MenuStrip menuStrip = new MenuStrip();
@@ -80,24 +79,6 @@ namespace Ssms
 
         #region Methods - the add-in
         /// <summary>
-        /// Loads the add-in, then selects the server node as SSMS does after connecting.
-        /// </summary>
-        public void ConnectAddin()
-        {
-            Addin = new Connect();
-            Addin.OnConnection(DteProxy.Create(Dte), ext_ConnectMode.ext_cm_AfterStartup, DteProxy.Create(new SsmsAddIn(Dte)), ref _arrCustom);
-            ObjectExplorer.SelectedNode = ServerNode;
-        }
-
-        /// <summary>
-        /// Unloads the add-in.
-        /// </summary>
-        public void DisconnectAddin()
-        {
-            Addin.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref _arrCustom);
-        }
-
-        /// <summary>
         /// Runs an add-in command.
         /// </summary>
         /// <param name="sCommandName">The command's full name.</param>
@@ -113,12 +94,14 @@ namespace Ssms
         }
 
         /// <summary>
-        /// Loads the add-in once the window exists.
+        /// Loads the add-in once the window exists, then selects the server node as SSMS does after connecting.
         /// </summary>
         protected override void OnLoad(EventArgs eventArgs)
         {
             base.OnLoad(eventArgs);
-            ConnectAddin();
+            Addin = new Connect();
+            Addin.OnConnection(DteProxy.Create(Dte), ext_ConnectMode.ext_cm_AfterStartup, DteProxy.Create(new SsmsAddIn(Dte)), ref _arrCustom);
+            ObjectExplorer.SelectedNode = ServerNode;
         }
 
         /// <summary>
@@ -126,7 +109,7 @@ namespace Ssms
         /// </summary>
         protected override void OnFormClosed(FormClosedEventArgs formClosedEventArgs)
         {
-            DisconnectAddin();
+            Addin.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref _arrCustom);
             base.OnFormClosed(formClosedEventArgs);
         }
         #endregion
