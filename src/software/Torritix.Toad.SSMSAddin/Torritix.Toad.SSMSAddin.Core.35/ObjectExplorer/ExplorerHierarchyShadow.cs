@@ -111,7 +111,7 @@ namespace Torritix.Toad.SSMSAddin.ObjectExplorer
                 ieNodesUpdating = this.RunningQueries;
                 if (null != ieNodesNew)
                 {
-                    ieNodesUpdating = ieNodesNew.Concat(ieNodesUpdating);
+                    ieNodesUpdating = ieNodesNew.Concat(ieNodesUpdating ?? Enumerable.Empty<IExplorerHierarchyNode>());
                 }
 
                 ieNodesExplorerHierarchyUpdating = Interlocked.CompareExchange(ref _ieNodesUpdating, ieNodesUpdating, ieNodesNew);
