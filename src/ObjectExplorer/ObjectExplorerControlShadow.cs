@@ -57,7 +57,7 @@ namespace Torritix.Toad.SSMSAddin.ObjectExplorer
             SynchronizedKeyedDictionarySimple<string, ExplorerHierarchyShadow> condicsExplorerHierarchiesSynchronized = SynchronizeAndGetExplorerHierarchies();
             //
             //
-            lock (((SynchronizedCollection<KeyValuePair<ExplorerHierarchyShadow, string>>)condicsExplorerHierarchiesSynchronized).SyncRoot)
+            lock (condicsExplorerHierarchiesSynchronized.SyncRoot)
             {
                 ieExplorerHierarchies = condicsExplorerHierarchiesSynchronized.Select(
                     // lambda expression
@@ -87,7 +87,7 @@ namespace Torritix.Toad.SSMSAddin.ObjectExplorer
             if (this._condicsExplorerHierarchies != null)
             {
                 kvpsExplorerHierarchisNew = diceExplorerHierarchisNew.ToArray();
-                lock (((SynchronizedCollection<KeyValuePair<ExplorerHierarchyShadow, string>>)_condicsExplorerHierarchies).SyncRoot)
+                lock (_condicsExplorerHierarchies.SyncRoot)
                 {
                     kvpsExplorerHierarchisStored = this._condicsExplorerHierarchies.Select(
                         // lambda expression
@@ -132,11 +132,11 @@ namespace Torritix.Toad.SSMSAddin.ObjectExplorer
                 );
                 //
                 this._condicsExplorerHierarchies = new SynchronizedKeyedDictionarySimple<string, ExplorerHierarchyShadow>();
-                lock (((SynchronizedCollection<KeyValuePair<ExplorerHierarchyShadow, string>>)_condicsExplorerHierarchies).SyncRoot)
+                lock (_condicsExplorerHierarchies.SyncRoot)
                 {
                     foreach (KeyValuePair<string, ExplorerHierarchyShadow> kvp in kvpsExplorerHierarchisChanged)
                     {
-                        ((SynchronizedCollection<KeyValuePair<ExplorerHierarchyShadow, string>>)this._condicsExplorerHierarchies).Add(new KeyValuePair<ExplorerHierarchyShadow, string>(kvp.Value, kvp.Key));
+                        this._condicsExplorerHierarchies.Add(new KeyValuePair<ExplorerHierarchyShadow, string>(kvp.Value, kvp.Key));
                     }
                 }
                 //
@@ -191,7 +191,7 @@ namespace Torritix.Toad.SSMSAddin.ObjectExplorer
                 if (condicsExplorerHierarchies != null)
                 {
                     ExplorerHierarchyShadow[] aExplorerHierarchyShadowsStored = null;
-                    lock (((SynchronizedCollection<KeyValuePair<ExplorerHierarchyShadow, string>>)condicsExplorerHierarchies).SyncRoot)
+                    lock (condicsExplorerHierarchies.SyncRoot)
                     {
                         aExplorerHierarchyShadowsStored = condicsExplorerHierarchies.Select(
                             (KeyValuePair<ExplorerHierarchyShadow, string> kvp) => { return kvp.Key; }
