@@ -37,9 +37,8 @@ namespace Torritix.Toad.SSMSAddin.Communication
                 }
                 catch (Exception ex)
                 {
-                    Exception exceptionNew = ex;
                     MainThreadHelper.BeginInvoke<Exception>(new Action<Exception>(ExceptionNotifier.ShowMessage),
-                                                      DispatcherPriority.Normal, exceptionNew);
+                                                      DispatcherPriority.Normal, ex);
                 }
             });
             return true;

@@ -29,10 +29,7 @@ namespace Torritix.Toad.SSMSAddin.Config
         public static SSMSAddinConfigurationSection Load(String sConfigFileSpec)
         {
             Configuration configurationAny = ConfigurationManager.OpenExeConfiguration(sConfigFileSpec);
-            SSMSAddinConfigurationSection SSMSAddinConfigurationSection1 = null;
-            SSMSAddinConfigurationSection1 = (SSMSAddinConfigurationSection)configurationAny.GetSection("SSMSAddinSettings");
-
-            return SSMSAddinConfigurationSection1;
+            return (SSMSAddinConfigurationSection)configurationAny.GetSection("SSMSAddinSettings");
         }
     }
 }

@@ -103,13 +103,11 @@ namespace Torritix.Toad.SSMSAddin.Explorer
 
         private void OnExplorerHierarchy_EndAsynchronousUpdate(IExplorerHierarchy explorerHierarchy, IEnumerable<IExplorerHierarchyNode> ieNodesUpdating)
         {
-            bool fInvalidateMenu = false;
             if (ieNodesUpdating != null)
             {
                 foreach (IExplorerHierarchyNode explorerNode in ieNodesUpdating)
                 {
                     IMenuHandler menuHandler = (IMenuHandler)((IServiceProvider)explorerNode).GetService(typeof(IMenuHandler));
-                    fInvalidateMenu = true;
                 }
             }
 

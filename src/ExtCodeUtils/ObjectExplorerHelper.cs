@@ -9,13 +9,10 @@ namespace Torritix.Toad.SSMSAddin.ExtCodeUtils
         private const string AssemblyName_ObjectExplorer = "ObjectExplorer";
         public static Assembly GetAssembly_ObjectExplorer()
         {
-            // the name of the assembly being inspected
-            AssemblyName assemblyNameObjectExplorer = null;
             return AppDomain.CurrentDomain.GetAssemblies().First(
-                // lambda expression
-                (Assembly assemblyPar) => // lambda parameter
+                (Assembly assemblyPar) =>
                 {
-                    return (assemblyNameObjectExplorer = assemblyPar.GetName()).Name == AssemblyName_ObjectExplorer;
+                    return assemblyPar.GetName().Name == AssemblyName_ObjectExplorer;
                 });
         }
     }

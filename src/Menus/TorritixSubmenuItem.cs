@@ -70,8 +70,7 @@ namespace Torritix.Toad.SSMSAddin.Menus
             {
                 _menuConverter = new MenuConverter35(_streamXamlContextMenu);
 
-                ToolStripMenuItem toolstripmenuitem = null;
-                toolstripmenuitem = _menuConverter.Transform();
+                ToolStripMenuItem toolstripmenuitem = _menuConverter.Transform();
 
                 Action<ToolStripItem> actToolItemAddHanlder = null;
                 actToolItemAddHanlder = toolStripItemPar =>

@@ -11,16 +11,14 @@ namespace Torritix.Toad.SSMSAddin.Notification
     {
         public static void ShowMessage(Exception exception)
         {
-            Exception exceptionLocal = exception;
-            MainThreadHelper.BeginInvokeOrDirectly<Exception>(new Action<Exception>(ShowMessageImpl), DispatcherPriority.Normal, exceptionLocal);
+            MainThreadHelper.BeginInvokeOrDirectly<Exception>(new Action<Exception>(ShowMessageImpl), DispatcherPriority.Normal, exception);
         }
 
         private static void ShowMessageImpl(Exception exception)
         {
             String sMessage = exception.ToStringWithInners();
 
-            String sCaption = null;
-            sCaption = exception.GetType().Name;
+            String sCaption = exception.GetType().Name;
             sCaption = String.Join(" ", Constants.AppName_ToadEdition + ":", sCaption);
 
             Int32 nCaptionLenghtMax = 200;

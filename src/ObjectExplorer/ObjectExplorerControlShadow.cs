@@ -60,8 +60,7 @@ namespace Torritix.Toad.SSMSAddin.ObjectExplorer
             lock (condicsExplorerHierarchiesSynchronized.SyncRoot)
             {
                 ieExplorerHierarchies = condicsExplorerHierarchiesSynchronized.Select(
-                    // lambda expression
-                    (KeyValuePair<ExplorerHierarchyShadow, string> kvp) => // lambda parameter
+                    (KeyValuePair<ExplorerHierarchyShadow, string> kvp) =>
                     {
                         return kvp.Key;
                     }
@@ -90,8 +89,7 @@ namespace Torritix.Toad.SSMSAddin.ObjectExplorer
                 lock (_condicsExplorerHierarchies.SyncRoot)
                 {
                     kvpsExplorerHierarchisStored = this._condicsExplorerHierarchies.Select(
-                        // lambda expression
-                        (KeyValuePair<ExplorerHierarchyShadow, string> kvps) => // lambda parameter
+                        (KeyValuePair<ExplorerHierarchyShadow, string> kvps) =>
                         {
                             return new KeyValuePair<string, ExplorerHierarchyShadow>(kvps.Value, kvps.Key);
                         }
@@ -103,13 +101,11 @@ namespace Torritix.Toad.SSMSAddin.ObjectExplorer
             if ((this._condicsExplorerHierarchies == null) ||
                      (kvpsExplorerHierarchisStored.Length != kvpsExplorerHierarchisNew.Length) ||
                      (!kvpsExplorerHierarchisStored.All(
-                         // lambda expression
-                         (KeyValuePair<string, ExplorerHierarchyShadow> explorerHierarchyshadowPar) => // lambda parameter
+                         (KeyValuePair<string, ExplorerHierarchyShadow> explorerHierarchyshadowPar) =>
                          {
                              if (asHierarchyKeysNew == null)
                              {
                                  asHierarchyKeysNew = kvpsExplorerHierarchisNew.Select(
-                                     // lambda expression
                                      (KeyValuePair<string, IExplorerHierarchy> sKeyPar) =>
                                      {
                                          return sKeyPar.Key;
@@ -124,8 +120,7 @@ namespace Torritix.Toad.SSMSAddin.ObjectExplorer
                      )))
             {
                 kvpsExplorerHierarchisChanged = diceExplorerHierarchisNew.Select(
-                    // lambda expression
-                    (KeyValuePair<string, IExplorerHierarchy> keyvpPar) => // lambda parameter
+                    (KeyValuePair<string, IExplorerHierarchy> keyvpPar) =>
                     {
                         return new KeyValuePair<string, ExplorerHierarchyShadow>(keyvpPar.Key, new ExplorerHierarchyShadow(keyvpPar.Value));
                     }
@@ -142,8 +137,7 @@ namespace Torritix.Toad.SSMSAddin.ObjectExplorer
                 //
                 //
                 if (kvpsExplorerHierarchisStored != null) ClearExplorerHierarchies(kvpsExplorerHierarchisStored.Select(
-                    // lambda expression
-                    (KeyValuePair<string, ExplorerHierarchyShadow> explorerHierarchyShadowPar) => // lambda parameter
+                    (KeyValuePair<string, ExplorerHierarchyShadow> explorerHierarchyShadowPar) =>
                     {
                         return explorerHierarchyShadowPar.Value;
                     }
