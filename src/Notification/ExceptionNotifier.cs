@@ -19,7 +19,7 @@ namespace Torritix.Toad.SSMSAddin.Notification
             String sMessage = exception.ToStringWithInners();
 
             String sCaption = exception.GetType().Name;
-            sCaption = String.Join(" ", Constants.AppName_ToadEdition + ":", sCaption);
+            sCaption = String.Join(Constants.TextDelimiter_Blank, Constants.AppName_ToadEdition + ":", sCaption);
 
             Int32 nCaptionLenghtMax = 200;
             if (sCaption.Length > nCaptionLenghtMax)
