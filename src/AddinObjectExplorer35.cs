@@ -40,7 +40,7 @@ namespace Torritix.Toad.SSMSAddin
     private static readonly Regex _regexServerContext = new Regex(@"^Server\[[^\]]*\]$");
     private HierarchyObject _hierObjServerMenu;
     private readonly SynchronizedCollection<HierarchyObject> _lstHierarchyObjectServerMenus;
-    private readonly SynchronizedCollection<WeakReference> _conbagsHierarchyObjectDBMenus;
+    private readonly SynchronizedCollection<WeakReference> _lstHierarchyObjectDBMenus;
     private NavigationContextProviderShadow _navigationContextProviderShadow;
 
     public AddinObjectExplorer35(EnumSSMSAddinEdition enumSSMSAddinEdition)
@@ -49,7 +49,7 @@ namespace Torritix.Toad.SSMSAddin
 
       _lstHierarchyObjectServerMenus
         = new SynchronizedCollection<Microsoft.SqlServer.Management.UI.VSIntegration.ObjectExplorer.HierarchyObject>();
-      _conbagsHierarchyObjectDBMenus = new SynchronizedCollection<WeakReference>();
+      _lstHierarchyObjectDBMenus = new SynchronizedCollection<WeakReference>();
     }
 
     public void Initialize(IDictionary<EnumTorritixMenus, Stream> idicenumXamlContextMenus)
@@ -93,9 +93,9 @@ namespace Torritix.Toad.SSMSAddin
               Func<WeakReference, bool> funcIsSameMenu
                 = wrHierarchyObjectPar => object.Equals(wrHierarchyObjectPar.Target, hierarchyObjectDBMenu);
 
-              lock (_conbagsHierarchyObjectDBMenus.SyncRoot)
+              lock (_lstHierarchyObjectDBMenus.SyncRoot)
               {
-                if (_conbagsHierarchyObjectDBMenus.Any(funcIsSameMenu))
+                if (_lstHierarchyObjectDBMenus.Any(funcIsSameMenu))
                 {
                   return false;
                 }
@@ -104,13 +104,13 @@ namespace Torritix.Toad.SSMSAddin
                   = new TorritixSubmenuItem(EnumTorritixMenus.Database, _idicenumContextMenus[EnumTorritixMenus.Database]);
 
                 hierarchyObjectDBMenu.AddChild(string.Empty, torritixSubmenuDBItem);
-                _conbagsHierarchyObjectDBMenus.Add(new WeakReference(hierarchyObjectDBMenu));
+                _lstHierarchyObjectDBMenus.Add(new WeakReference(hierarchyObjectDBMenu));
 
                 // drop menus of nodes which are already collected
                 foreach (WeakReference wrHierachyObjectFree
-                  in _conbagsHierarchyObjectDBMenus.Where(wrPar => !wrPar.IsAlive).ToArray())
+                  in _lstHierarchyObjectDBMenus.Where(wrPar => !wrPar.IsAlive).ToArray())
                 {
-                  _conbagsHierarchyObjectDBMenus.Remove(wrHierachyObjectFree);
+                  _lstHierarchyObjectDBMenus.Remove(wrHierachyObjectFree);
                 }
 
                 debug_message("OnCurrentContextChanged::DB menu is added");

@@ -19,8 +19,8 @@ namespace Torritix.Toad.SSMSAddin.Explorer
           .GetProperty(PropertyName_Tree, BindingFlags.NonPublic | BindingFlags.Instance);
     }
 
-    public ObjectExplorerServiceShadow(IObjectExplorerService iexplorerHierarchy)
-      : base(iexplorerHierarchy)
+    public ObjectExplorerServiceShadow(IObjectExplorerService iobjectExplorerService)
+      : base(iobjectExplorerService)
     {
     }
 

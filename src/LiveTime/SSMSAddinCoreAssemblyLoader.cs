@@ -25,10 +25,10 @@ namespace Torritix.Toad.SSMSAddin.LiveTime
 
             _bAttached = true;
 
-            SSMSAddinCoreAssemblyLoader assLoader = new SSMSAddinCoreAssemblyLoader();
-            AttachToDomain_AssemblyResolve(assLoader);
+            SSMSAddinCoreAssemblyLoader assemblyLoader = new SSMSAddinCoreAssemblyLoader();
+            AttachToDomain_AssemblyResolve(assemblyLoader);
 
-            return assLoader;
+            return assemblyLoader;
         }
     }
 }

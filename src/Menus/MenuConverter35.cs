@@ -88,16 +88,16 @@ namespace Torritix.Toad.SSMSAddin.Menus
                 {
                     tsiConverted = new WFToolStripMenuItem();
                     tsiConverted.Enabled = feControl.IsEnabled;
-                    Torritix.Common.Communication.EnumToadExtCommands enum_t6decommandCommand = ToadCommandMenuItem.GetCommandId(feControl);
+                    Torritix.Common.Communication.EnumToadExtCommands enumToadExtCommand = ToadCommandMenuItem.GetCommandId(feControl);
                     
-                    if (enum_t6decommandCommand == Torritix.Common.Communication.EnumToadExtCommands.None)
+                    if (enumToadExtCommand == Torritix.Common.Communication.EnumToadExtCommands.None)
                     {
                         tsiConverted.Text = (string)((System.Windows.Controls.MenuItem)feControl).Header;
                     }
                     else
                     {
-                        tsiConverted.Text = Torritix.Common.Attributes.AttributeUtils.GetStringEn(enum_t6decommandCommand);
-                        tsiConverted.Tag = enum_t6decommandCommand;
+                        tsiConverted.Text = Torritix.Common.Attributes.AttributeUtils.GetStringEn(enumToadExtCommand);
+                        tsiConverted.Tag = enumToadExtCommand;
                     }
 
                     WFToolStripItem[] wfsaSubItems = Transform(((System.Windows.Controls.ItemsControl)feControl).Items);

@@ -57,9 +57,9 @@ namespace Torritix.Toad.SSMSAddin.Menus
 
         public override object Clone()
         {
-            TorritixSubmenuItem dsmiClone = new TorritixSubmenuItem(_enumTorritixMenus, _streamXamlContextMenu);
+            TorritixSubmenuItem torritixSubmenuItemClone = new TorritixSubmenuItem(_enumTorritixMenus, _streamXamlContextMenu);
 
-            return dsmiClone;
+            return torritixSubmenuItemClone;
         }
 
         public ToolStripItem[] GetMenuItems()

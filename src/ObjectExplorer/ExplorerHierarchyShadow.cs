@@ -49,7 +49,7 @@ namespace Torritix.Toad.SSMSAddin.ObjectExplorer
             actDispose = Dispose;
             _idisposingHelper = DisposingHelper<ExplorerHierarchyShadow>.CreateInstance(bDisposable, actDispose);
 
-            iexplorerHierarchy.BeginAsynchronousUpdate += OnIexplorerHierarchy_BeginAsynchronousUpdate;
+            iexplorerHierarchy.BeginAsynchronousUpdate += OnIExplorerHierarchy_BeginAsynchronousUpdate;
             iexplorerHierarchy.EndAsynchronousUpdate   += OnIExplorerHierarchy_EndAsynchronousUpdate;
         }
 
@@ -97,7 +97,7 @@ namespace Torritix.Toad.SSMSAddin.ObjectExplorer
 
 
         [UsableFromMainThreadOnly("Other calls are unkonwn excluding one in the main UI thread")]
-        private void OnIexplorerHierarchy_BeginAsynchronousUpdate(Object sender, EventArgs eventArgs)
+        private void OnIExplorerHierarchy_BeginAsynchronousUpdate(Object sender, EventArgs eventArgs)
         {
             IncrementUpdatesCounter();
             IEnumerable<IExplorerHierarchyNode> ieNodesExplorerHierarchyUpdating = Interlocked.CompareExchange(ref _ieNodesUpdating, null, null);
@@ -212,7 +212,7 @@ namespace Torritix.Toad.SSMSAddin.ObjectExplorer
                 IExplorerHierarchy explorerHierarchy = Owned;
                 if (null != explorerHierarchy)
                 {
-                    explorerHierarchy.BeginAsynchronousUpdate -= OnIexplorerHierarchy_BeginAsynchronousUpdate;
+                    explorerHierarchy.BeginAsynchronousUpdate -= OnIExplorerHierarchy_BeginAsynchronousUpdate;
                     explorerHierarchy.EndAsynchronousUpdate   -= OnIExplorerHierarchy_EndAsynchronousUpdate;
                 }
             }

@@ -41,11 +41,11 @@ namespace Torritix.Toad.SSMSAddin.ObjectExplorer
         #endregion
 
         #region Constructor
-        public ObjectExplorerControlShadow(System.Windows.Forms.TreeView iexplorerHierarchy) : base(iexplorerHierarchy)
+        public ObjectExplorerControlShadow(System.Windows.Forms.TreeView treeView) : base(treeView)
         {
-            bool bIsbIsDisposable = true;
-            Action<ObjectExplorerControlShadow, bool> disposingActionT = ObjectExplorerControlShadow.Dispose;
-            _idisposingHelper = DisposingHelper<ObjectExplorerControlShadow>.CreateInstance(bIsbIsDisposable, disposingActionT);
+            bool bIsDisposable = true;
+            Action<ObjectExplorerControlShadow, bool> actDispose = ObjectExplorerControlShadow.Dispose;
+            _idisposingHelper = DisposingHelper<ObjectExplorerControlShadow>.CreateInstance(bIsDisposable, actDispose);
         }
         #endregion
 
@@ -106,9 +106,9 @@ namespace Torritix.Toad.SSMSAddin.ObjectExplorer
                              if (asHierarchyKeysNew == null)
                              {
                                  asHierarchyKeysNew = kvpsExplorerHierarchisNew.Select(
-                                     (KeyValuePair<string, IExplorerHierarchy> sKeyPar) =>
+                                     (KeyValuePair<string, IExplorerHierarchy> kvpPar) =>
                                      {
-                                         return sKeyPar.Key;
+                                         return kvpPar.Key;
                                      }
                                  ).ToArray();
                              }
@@ -171,9 +171,9 @@ namespace Torritix.Toad.SSMSAddin.ObjectExplorer
 
         #region Methods - intransparent methods called from Dispose
         // intransparent -----> intransparent -----> intransparent -----> intransparent -----> intransparent
-        private static void Dispose(ObjectExplorerControlShadow ùbjectExplorerControlShadow, bool bNotFromFinalizer)
+        private static void Dispose(ObjectExplorerControlShadow objectExplorerControlShadow, bool bNotFromFinalizer)
         {
-            ùbjectExplorerControlShadow.Dispose(bNotFromFinalizer);
+            objectExplorerControlShadow.Dispose(bNotFromFinalizer);
         }
 
         private void Dispose(bool disposing)
